@@ -62,6 +62,12 @@ namespace Evledex.SharePoint.Tests
             return Regex.Match(html, "<" + tag + " name=\"[^\"]*\" id=\"([^\"]*)\"").Groups[1].Value;
         }
 
+        // The select's and text box's rendered ids, as the script calls take them.
+        static string Ids(string html)
+        {
+            return "'" + Id(html, "select") + "', '" + Id(html, "input") + "'";
+        }
+
         // The clause that the script adds for a scope, URL-decoded.
         static string Clause(string html, string scope)
         {
@@ -85,7 +91,7 @@ namespace Evledex.SharePoint.Tests
             Assert.Equal("&w=CONTAINS(\"DAV:href\",'\"/sites/a''b/sub\"')AND(\"DAV:href\"LIKE'%/sites/a''b/sub/%')", Clause(html, "THIS"));
             Assert.Equal("&w=CONTAINS(\"DAV:href\",'\"/sites/a''b\"')AND(\"DAV:href\"LIKE'%/sites/a''b/%')", Clause(html, "ROOT"));
 
-            string ids = "'" + Id(html, "select") + "', '" + Id(html, "input") + "'";
+            string ids = Ids(html);
             Assert.Contains("href=\"javascript:SubmitPortalSearch('advanced', " + ids + ");\"", html);
             Assert.Contains("href=\"javascript:SubmitPortalSearch('go', " + ids + ");\"", html);
             Assert.Contains("onKeyDown=\"return CustomSearchKeyDown(event, " + ids.Replace(", ", ",") + ");\"", html);
@@ -106,7 +112,7 @@ namespace Evledex.SharePoint.Tests
         {
             string html = HttpUtility.HtmlDecode(Render(PortalWeb("/", "/sub"), (page, form) => page.Controls.Add(new SiteContextSearchBox())));
 
-            string ids = "'" + Id(html, "select") + "', '" + Id(html, "input") + "'";
+            string ids = Ids(html);
             Assert.Matches("<form id=\"[^\"]*\" method=\"GET\" action=\"javascript:SubmitPortalSearch\\('form', " + Regex.Escape(ids) + "\\);\"><select [\\s\\S]*</select><input [^>]*/></form>", html);
             Assert.DoesNotContain("onKeyDown", html);
         }

@@ -18,10 +18,10 @@ namespace Microsoft.SharePoint.WebControls
         protected override void Render(HtmlTextWriter output)
         {
             string boxId = ClientID + "_SearchString";
-            string search = "window.location='" + HttpUtility.JavaScriptStringEncode(Action) + "?SearchString='+encodeURIComponent(document.getElementById('" + boxId + "').value);return false;";
+            string search = HttpUtility.HtmlAttributeEncode("window.location='" + HttpUtility.JavaScriptStringEncode(Action) + "?SearchString='+encodeURIComponent(document.getElementById('" + boxId + "').value);return false;");
             output.Write("<td class=\"ms-searchform\"><label for=\"" + boxId + "\">" + HttpUtility.HtmlEncode(Prompt) + "</label> ");
-            output.Write("<input type=\"text\" id=\"" + boxId + "\" onkeydown=\"if(event.keyCode==13){" + HttpUtility.HtmlAttributeEncode(search) + "}\" /> ");
-            output.Write("<input type=\"button\" value=\"" + HttpUtility.HtmlAttributeEncode(Go) + "\" onclick=\"" + HttpUtility.HtmlAttributeEncode(search) + "\" /></td>");
+            output.Write("<input type=\"text\" id=\"" + boxId + "\" onkeydown=\"if(event.keyCode==13){" + search + "}\" /> ");
+            output.Write("<input type=\"button\" value=\"" + HttpUtility.HtmlAttributeEncode(Go) + "\" onclick=\"" + search + "\" /></td>");
         }
     }
 }
