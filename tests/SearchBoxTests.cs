@@ -7,6 +7,7 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using Evledex.SharePoint.WebControls;
 using Evledex.SharePoint.WebPartPages;
+using Jint;
 using Microsoft.SharePoint;
 using Microsoft.SharePoint.WebControls;
 using Xunit;
@@ -76,6 +77,19 @@ namespace Evledex.SharePoint.Tests
             return Uri.UnescapeDataString(encoded);
         }
 
+        // Runs the page's SubmitPortalSearch for Go with the words typed in the box, and returns the
+        // URL it takes the browser to.
+        static string Search(string html, string words)
+        {
+            string script = Regex.Match(html, "<!--\n(function SubmitPortalSearch[\\s\\S]*?)// -->").Groups[1].Value;
+            Engine engine = new Engine();
+            engine.SetValue("words", words);
+            engine.Execute("var event = null, window = { top: {} }, element = { value: words, options: [{ value: 'ALL' }], selectedIndex: 0 };");
+            engine.Execute("var document = { getElementById: function (id) { return element; } }; window.top.window = window;");
+            engine.Execute(script + "SubmitPortalSearch('go', 'scopes', 'words');");
+            return engine.Evaluate("window.location").AsString();
+        }
+
         static int Count(string html, string text)
         {
             return Regex.Matches(html, Regex.Escape(text)).Count;
@@ -87,7 +101,9 @@ namespace Evledex.SharePoint.Tests
             string html = HttpUtility.HtmlDecode(Render(PortalWeb("/sites/a'b", "/sites/a'b/sub"), (page, form) => form.Controls.Add(new SiteContextSearchBoxWebPart())));
 
             Assert.Matches("<option value=\"ALL\">All Sources</option>\\s*<option value=\"ROOT\">Site Collection</option>\\s*<option selected=\"selected\" value=\"THIS\">This Site</option>", html);
-            Assert.Contains("var searchUrl = \"http://localhost/portal/search.aspx?k=\" + escape(searchKeyword);", html);
+            string url = Search(html, "c++ straße");
+            Assert.StartsWith("http://localhost/portal/search.aspx?k=", url);
+            Assert.Equal("c++ straße", HttpUtility.ParseQueryString(new Uri(url).Query)["k"]);
             Assert.Equal("&w=CONTAINS(\"DAV:href\",'\"/sites/a''b/sub\"')AND(\"DAV:href\"LIKE'%/sites/a''b/sub/%')", Clause(html, "THIS"));
             Assert.Equal("&w=CONTAINS(\"DAV:href\",'\"/sites/a''b\"')AND(\"DAV:href\"LIKE'%/sites/a''b/%')", Clause(html, "ROOT"));
 

@@ -84,7 +84,7 @@ namespace Evledex.SharePoint.WebControls
 
             // The keyword is appended after the base URL "…search.aspx?k=", so the scope clauses
             // below follow as extra query parameters.
-            sb.Append("\tvar searchUrl = \"" + thisSearchUrl + "\" + escape(searchKeyword);\n");
+            sb.Append("\tvar searchUrl = \"" + thisSearchUrl + "\" + encodeURIComponent(searchKeyword);\n");
 
             // The advanced link adds pt=all to the same search URL.
             sb.Append(" if(arg=='advanced') searchUrl+='&pt=all';\n");
