@@ -199,7 +199,7 @@ namespace Evledex.SharePoint.WebControls
                 linkAdvancedSearch.ToolTip = "Advanced Search";
                 linkAdvancedSearch.Text = "Advanced Search";
                 linkAdvancedSearch.ImageUrl = searchImgUrl;
-                linkAdvancedSearch.BorderWidth = (Unit)0;
+                linkAdvancedSearch.BorderWidth = 0;
                 
                 linkAdvancedSearch.Attributes.Add("style", "vertical-align: 2;cursor:hand;");
                 _cellTwo.Controls.Add(linkAdvancedSearch);
@@ -307,7 +307,7 @@ namespace Evledex.SharePoint.WebControls
                 Image imgSearch = new Image();
                 imgSearch.AlternateText = "Execute Search";
                 imgSearch.ImageUrl = "/_layouts/images/icongo01.gif";
-                imgSearch.BorderWidth = (Unit)0;
+                imgSearch.BorderWidth = 0;
                 imgSearch.Attributes.Add("ONMOUSEOVER", "changeImages(this, '\\/_layouts\\/images\\/icongo02.gif'); return true;");
                 imgSearch.Attributes.Add("ONMOUSEOUT", "changeImages(this, '\\/_layouts\\/images\\/icongo01.gif'); return true;");
                 imgSearch.Attributes.Add("ONMOUSEDOWN", "changeImages(this, '\\/_layouts\\/images\\/icongo03.gif'); return true;");
