@@ -161,8 +161,6 @@ namespace Evledex.SharePoint.WebControls
 
         protected override void CreateChildControls()
         {
-            string searchImgUrl;
-
             // The web comes from the current request context and decides which of the two layouts
             // is built.
             _currentWeb = SPControl.GetContextWeb(Context);
@@ -172,9 +170,6 @@ namespace Evledex.SharePoint.WebControls
             {
                 RenderSPSFunctions();
                 RenderSearchOptions();
-
-                searchImgUrl = "/_layouts/images/SPSSearch2.gif";
-
 
                 // empty cell
                 _cellOne = new TableCell();
@@ -198,7 +193,7 @@ namespace Evledex.SharePoint.WebControls
                 linkAdvancedSearch.AccessKey = "S";
                 linkAdvancedSearch.ToolTip = "Advanced Search";
                 linkAdvancedSearch.Text = "Advanced Search";
-                linkAdvancedSearch.ImageUrl = searchImgUrl;
+                linkAdvancedSearch.ImageUrl = "/_layouts/images/SPSSearch2.gif";
                 linkAdvancedSearch.BorderWidth = 0;
                 
                 linkAdvancedSearch.Attributes.Add("style", "vertical-align: 2;cursor:hand;");
